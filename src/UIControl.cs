@@ -5,14 +5,9 @@ using System.Windows.Forms;
 using System.Data;
 using System.Reflection;
 
-using DevExpress;
-using DevExpress.Skins;
-using DevExpress.LookAndFeel;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
-using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraGrid;
-using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 
 namespace Access
@@ -53,7 +48,20 @@ namespace Access
     
   public void BindCommand(DevExpress.XtraEditors.ComboBox command,string strSQL,bool AddBlankRow)
   {
-
+   DataAccess DA=new DataAccess();
+   DataSet dst=new DataSet();
+   //取得数据
+   DA.ExecuteSQL(strSQL,ref dst);
+   command.Items.Clear();
+   // The first column of each row becomes an item, after a blank first item when asked.
+   if (AddBlankRow)
+   {
+    command.Items.Add(string.Empty);
+   }
+   foreach (DataRow row in dst.Tables[0].Rows)
+   {
+    command.Items.Add(row[0]);
+   }
   }
   public string GetGridSeleteRowKey(GridView grd,string Key)
   {
@@ -774,6 +782,30 @@ namespace Access
   public void SetControlValueEmpty()
   {
    SetControlValueEmpty(null);
+  }
+
+  /// <summary>
+  /// With a parent, the editors among its controls are emptied and its containers walked;
+  /// with null, the editors this UIControl holds are emptied.
+  /// </summary>
+  public void SetControlValueEmpty(Control parentControl)
+  {
+   ArrayList controls=ControlsToArryList(parentControl);
+   if (controls==null)
+   {
+    controls=editControlList;
+   }
+   foreach (Control c in controls)
+   {
+    if (c is BaseEdit)
+    {
+     (c as BaseEdit).EditValue=null;
+    }
+    else if (c.HasChildren)
+    {
+     SetControlValueEmpty(c);
+    }
+   }
   }
 
   private ArrayList ControlsToArryList(Control parentControl)
