@@ -228,9 +228,9 @@ def read_param(r):
 
 
 def statements(sql):
-    """Splits SQL into statements at semicolons outside quotes."""
+    """Splits SQL into statements at semicolons outside quotes and -- comments."""
     sql = re.sub(r"SCOPE_IDENTITY\(\)|@@IDENTITY", "last_insert_rowid()", sql, flags=re.I)
-    found = re.findall(r"(?:'[^']*'|[^;'])+", sql)
+    found = re.findall(r"(?:'[^']*'|--[^\n]*|[^;'])+", sql)
     return [s.strip() for s in found if s.strip()]
 
 
