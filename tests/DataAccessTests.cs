@@ -40,6 +40,7 @@ namespace Access.Tests
 
             SqlConnectionStringBuilder unreachable = new SqlConnectionStringBuilder(Config.DBSQLServer);
             unreachable.DataSource = unreachable.DataSource.Split(',')[0] + ",1";
+            unreachable.ConnectTimeout = 1;
             da.setConn(unreachable.ConnectionString);
             Assert.Equal(unreachable.ConnectionString, da.GetConnection().ConnectionString);
             Exception e = Assert.Throws<Exception>(() => da.openConnection());
@@ -181,6 +182,10 @@ namespace Access.Tests
             DataAccess da = new DataAccess();
             Exception e = Assert.Throws<Exception>(() => da.ExecuteProcedure("AddItem"));
             Assert.Contains("Procedure or function 'AddItem' expects parameter '@Name', which was not supplied.", e.Message);
+            // A null value is sent as the default, which AddItem's @Name lacks.
+            da.AddParam("Name", null);
+            e = Assert.Throws<Exception>(() => da.ExecuteProcedure("AddItem"));
+            Assert.Contains("expects parameter '@Name'", e.Message);
         }
 
         [Fact]

@@ -114,7 +114,7 @@ namespace Access.Tests
 
             ui.BindListBox(lsb, "SELECT Id, Name FROM Color WHERE Id = 0", "Name", "Id");
             ui.BindCheckedListBoxControl(clb, "SELECT Id, Name FROM Color WHERE Id = 1", "Name", "Id");
-            Assert.Equal(0, ((ListBox)lsb).Items.Count);
+            Assert.Empty(((ListBox)lsb).Items);
             Assert.Equal("Red", clb.GetItemText(((ListBox)clb).Items[0]));
         }
 
