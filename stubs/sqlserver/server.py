@@ -75,7 +75,7 @@ def value_type(values):
     if isinstance(first, float):
         return ("float", 8)
     if isinstance(first, decimal.Decimal):
-        return ("decimal", max(-decimal.Decimal(v).as_tuple().exponent for v in values))
+        return ("decimal", max([0] + [-decimal.Decimal(v).as_tuple().exponent for v in values]))
     if isinstance(first, datetime.datetime):
         return ("datetime",)
     if isinstance(first, uuid.UUID):
@@ -396,7 +396,7 @@ class Handler(socketserver.BaseRequestHandler):
                         reply = run_batch(r.data[r.pos:].decode("utf-16-le")) + done(DONE, 0)
                     else:
                         reply = rpc(message)
-                except (SqlError, sqlite3.Error) as e:
+                except Exception as e:
                     if not isinstance(e, SqlError):
                         e = SqlError(50000, str(e))
                     reply = error(e) + done(DONE, DONE_ERROR)
