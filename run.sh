@@ -3,8 +3,8 @@
 # bash run.sh example   builds everything and opens the example window with the stand-in
 set -euo pipefail
 cd "$(dirname "$0")"
-if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then
-    apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete xvfb
+if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null || ! command -v xauth >/dev/null; then
+    apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete xvfb xauth
 fi
 dotnet build tests/Access.Tests.csproj -o build/tests
 dotnet build example/Example.csproj -o build/example
