@@ -256,7 +256,7 @@ namespace Access
                 myCommand.CommandType = CommandType.StoredProcedure;
                 myCommand.CommandText = ProcedureName;
 
-                SqlParameter p = myCommand.Parameters.Add("@Result", DbType.String);
+                SqlParameter p = myCommand.Parameters.Add("@Result", SqlDbType.NVarChar);
                 // Output longer than 50 characters is truncated.
                 p.Size = 50;
                 p.Direction = ParameterDirection.Output;

@@ -129,7 +129,7 @@ namespace Access.Tests
             da.AddSqlParam("Skip", 0, ParameterDirection.InputOutput);
             da.AddSqlParam("B", 0, ParameterDirection.Output);
             da.ExecuteProcedure("Pair", ref outputs);
-            Assert.Equal(new object[] { 7, "seven" }, outputs);
+            Assert.Equal(new object[] { 7, 9 }, outputs);
             da.ClearParam();
 
             string info = "Lid";

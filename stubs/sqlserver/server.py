@@ -10,7 +10,8 @@ hands the SQL to one SQLite database in memory, shared by all connections.
 SCRIPT is run at start, in batches split by GO lines. A batch "CREATE PROCEDURE name @p type
 [= default] [OUTPUT], ... AS body" keeps a procedure; its body's statements end with ";".
 "SET @p = expr" and "RETURN expr" are evaluated, other statements run in SQLite with the
-parameters bound by name (@p).
+parameters bound by name (@p). OUTPUT parameters come back in the type the client declared for
+them, converted from the procedure's value.
 """
 import datetime
 import decimal
@@ -180,11 +181,12 @@ class Reader:
 
 
 def read_param(r):
-    """Reads one RPC parameter: (name, status, value)."""
+    """Reads one RPC parameter: (name, status, value, type as the client declared it)."""
     name = r.take(r.unpack("<B") * 2).decode("utf-16-le")
     status = r.unpack("<B")
     code = r.unpack("<B")
     if code in (0xE7, 0xA7, 0xEF, 0xAF, 0xA5, 0xAD):
+        kind = ({0xA7: "varchar", 0xAF: "varchar", 0xA5: "varbinary", 0xAD: "varbinary"}.get(code, "nvarchar"),)
         maxlen = r.unpack("<H")
         if code not in (0xA5, 0xAD):
             r.take(5)
@@ -198,16 +200,16 @@ def read_param(r):
             length = r.unpack("<H")
             data = None if length == 0xFFFF else r.take(length)
         if data is None or code in (0xA5, 0xAD):
-            return name, status, data
-        return name, status, data.decode("utf-16-le" if code in (0xE7, 0xEF) else "cp1252")
+            return name, status, data, kind
+        return name, status, data.decode("utf-16-le" if code in (0xE7, 0xEF) else "cp1252"), kind
     if code in (0x6A, 0x6C):
         _, _, scale = r.take(3)
         data = r.take(r.unpack("<B"))
         if not data:
-            return name, status, None
+            return name, status, None, ("decimal", scale)
         magnitude = decimal.Decimal(int.from_bytes(data[1:], "little")).scaleb(-scale)
-        return name, status, magnitude if data[0] else -magnitude
-    r.take(1)
+        return name, status, magnitude if data[0] else -magnitude, ("decimal", scale)
+    size = r.unpack("<B")
     data = r.take(r.unpack("<B"))
     if not data:
         value = None
@@ -224,7 +226,8 @@ def read_param(r):
         value = uuid.UUID(bytes_le=data)
     else:
         raise SqlError(8016, "Parameter %s has a type (0x%02X) this server does not read." % (name, code))
-    return name, status, value
+    kinds = {0x26: ("int", size), 0x68: ("bit",), 0x6D: ("float", size), 0x6F: ("datetime",), 0x24: ("guid",)}
+    return name, status, value, kinds.get(code, ("nvarchar",))
 
 
 def statements(sql):
@@ -279,9 +282,9 @@ def call_procedure(name, sent):
     if procedure_name(name) not in procedures:
         raise SqlError(2812, "Could not find stored procedure '%s'." % name)
     name, params, body = procedures[procedure_name(name)]
-    given = {pname[1:].lower(): (status, value) for pname, status, value in sent}
+    given = {pname[1:].lower(): (status, value) for pname, status, value, _ in sent}
     names = {p[0].lower(): p[0] for p in params}
-    for pname, _, _ in sent:
+    for pname, _, _, _ in sent:
         if pname[1:].lower() not in names:
             raise SqlError(8145, "%s is not a parameter for procedure %s." % (pname, name))
     env, types = {}, {}
@@ -305,16 +308,20 @@ def call_procedure(name, sent):
         else:
             out += run(statement, env, DONEINPROC)
     out += b"\x79" + struct.pack("<i", int(result))
-    for ordinal, (pname, status, _) in enumerate(sent):
+    for ordinal, (pname, status, _, client) in enumerate(sent):
         if status & 1:
             declared = names[pname[1:].lower()]
+            try:
+                value = encode(client, env[declared])
+            except (ValueError, decimal.InvalidOperation):
+                raise SqlError(8114, "Error converting data type %s to %s." % (types[declared][0], client[0]))
             out += b"\xac" + struct.pack("<H", ordinal) + b_varchar(pname) + struct.pack("<BIH", 1, 0, 0) \
-                + type_info(types[declared]) + encode(types[declared], env[declared])
+                + type_info(client) + value
     return out
 
 
 def execute_sql(sent):
-    env = {pname[1:]: value for pname, _, value in sent[2:]}
+    env = {pname[1:]: value for pname, _, value, _ in sent[2:]}
     return b"".join(run(statement, env, DONEINPROC) for statement in statements(sent[0][2])) \
         + b"\x79" + struct.pack("<i", 0)
 
