@@ -133,6 +133,7 @@ namespace Access
    DA.ExecuteSQL(strSQL,ref dst);
    tbl=dst.Tables[0];
    lsb.Items.Clear();
+   lsb.DataSource=null;
    //检查是否有记录
    if(tbl.Rows.Count>0)
    {
@@ -283,9 +284,8 @@ namespace Access
          //检查表达式是否为空
          if (!field.Equals(DBNull.Value))
          {
-          // The numeric-mask branch rewrites the value just stored as its absolute value, so -5
-          // entered in a numeric TextEdit is saved as 5.
-          dataRow[fieldName]=Math.Abs(Convert.ToDecimal(field));
+          // The numeric-mask branch rewrites the value just stored as a decimal, keeping its sign.
+          dataRow[fieldName]=Convert.ToDecimal(field);
          }                
         }
        }
@@ -321,16 +321,16 @@ namespace Access
        //数据表（记录）到界面（绑定）
        if (operateDirection==OperateDirection.RecordToControl)
        {
-        // A null property value throws at ToString below, and every value, whatever its type, is
-        // shown as a string in the editor.
+        // A null property value is shown as an empty string, and every value, whatever its type,
+        // is shown as a string in the editor.
         field=pi.GetValue(obj,null);
         if (c is LookUpEdit)
         {
-         (c as LookUpEdit).EditValue=field.ToString();
+         (c as LookUpEdit).EditValue=Convert.ToString(field);
         }
         else
         {
-         (c as BaseEdit).EditValue=field.ToString();
+         (c as BaseEdit).EditValue=Convert.ToString(field);
         }
        }
        //界面（绑定）到数据表（记录）
@@ -460,8 +460,8 @@ namespace Access
       if (isCompareValue)
       {
        // An editor whose value differs from the row is shown in red, and a matching one in black;
-       // a null EditValue throws here.
-       if (!(controlEditor.EditValue).Equals(dataRow[fieldName]))
+       // an empty editor (null EditValue) differs from every row value.
+       if (!object.Equals(controlEditor.EditValue,dataRow[fieldName]))
        {
         controlEditor.Properties.Appearance.ForeColor=Color.Red;
        }
@@ -695,13 +695,14 @@ namespace Access
   /// <param name="controls"></param>
   public void Add(UIControl controls)
   {
-   // Entries are merged without duplicates into the base list only, not into editControlList, so
-   // merged editors take no part in binding.
+   // Entries are merged without duplicates into the base list and editControlList, so merged
+   // editors take part in binding.
    foreach (object o in controls)
    {
     if (!Contains(o))
     {
      base.Add(o);
+     editControlList.Add(o);
     }
    }
   }

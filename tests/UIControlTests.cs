@@ -164,7 +164,7 @@ namespace Access.Tests
             ui.Add(merged);
             Assert.Equal(3, ui.Count);
             ui.BindRecordToControl(row);
-            Assert.Null(other.EditValue);
+            Assert.Equal("s", other.EditValue);
         }
 
         [Fact]
@@ -189,7 +189,7 @@ namespace Access.Tests
             note.EditValue = "new";
             code.EditValue = "  ";
             ui.BindControlToRecord(row, false, true, true);
-            Assert.Equal(new object[] { "Ink", "5", "old", DBNull.Value }, row.ItemArray);
+            Assert.Equal(new object[] { "Ink", "-5", "old", DBNull.Value }, row.ItemArray);
             ui.BindControlToRecord(row);
             Assert.Equal("new", row["Note"]);
         }
@@ -206,7 +206,7 @@ namespace Access.Tests
         [Fact]
         public void RecordBindingForAnObject()
         {
-            Record record = new Record { Count = 1, Price = 2.5m, Made = new DateTime(2024, 1, 2), Active = true, Name = "Pen" };
+            Record record = new Record { Count = 1, Price = 2.5m, Made = new DateTime(2024, 1, 2), Active = true, Name = null };
             TextEdit count = Put(new TextEdit(), "txtCount");
             TextEdit price = Put(new TextEdit(), "txtPrice");
             TextEdit made = Put(new TextEdit(), "dtpMade");
@@ -217,6 +217,7 @@ namespace Access.Tests
             ui.BindRecordToControl(record);
             Assert.Equal("2.5", price.EditValue);
             Assert.Equal("True", active.EditValue);
+            Assert.Equal("", name.EditValue);
 
             count.Text = "12";
             price.EditValue = 7.25m;
@@ -244,6 +245,9 @@ namespace Access.Tests
             Assert.Equal("Pen", name.EditValue);
             ui.BindControlAndRecord(row, true);
             Assert.Equal(Color.Black, name.Properties.Appearance.ForeColor);
+            name.EditValue = null;
+            ui.BindControlAndRecord(row, true);
+            Assert.Equal(Color.Red, name.Properties.Appearance.ForeColor);
         }
 
         [Fact]

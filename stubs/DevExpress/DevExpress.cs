@@ -220,7 +220,7 @@ namespace DevExpress.XtraEditors
     }
 
     /// <summary>
-    /// Items.Clear also drops a bound DataSource, so the list can be bound again.
+    /// Items.Clear empties a list filled by hand; a bound list keeps showing its DataSource's rows.
     /// </summary>
     public class ListItems
     {
@@ -233,8 +233,10 @@ namespace DevExpress.XtraEditors
 
         public void Clear()
         {
-            owner.DataSource = null;
-            owner.Items.Clear();
+            if (owner.DataSource == null)
+            {
+                owner.Items.Clear();
+            }
         }
     }
 
