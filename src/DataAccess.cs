@@ -377,7 +377,16 @@ namespace Access
             myCommand.CommandText = ProcedureName;
             // The connection stays open until the caller closes the reader, so close it before the
             // next call on this instance. Parameters are not cleared here.
-            dr = myCommand.ExecuteReader(CommandBehavior.CloseConnection);
+            try
+            {
+                dr = myCommand.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                // With no reader to close it, the connection is closed here.
+                closeConnection();
+                throw;
+            }
             myCommand.Dispose();
         }
 
@@ -527,7 +536,16 @@ namespace Access
             openConnection();
             myCommand.CommandType = CommandType.Text;
             myCommand.CommandText = SQL;
-            dr = myCommand.ExecuteReader(CommandBehavior.CloseConnection);
+            try
+            {
+                dr = myCommand.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                // With no reader to close it, the connection is closed here.
+                closeConnection();
+                throw;
+            }
             myCommand.Dispose();
         }
 
