@@ -10,16 +10,14 @@ namespace Access
             // instance.
             get
             {
-                string s = (string)ConfigurationSettings.AppSettings["DB"];
-                return s;
+                return ConfigurationSettings.AppSettings["DB"];
             }
         }
         public static string LogDataBase
         {
             get
             {
-                string s = (string)ConfigurationSettings.AppSettings["Log"];
-                return s;
+                return ConfigurationSettings.AppSettings["Log"];
             }
         }
     }
