@@ -18,7 +18,7 @@ namespace Access
         /// SQL Server datetime starts at 1753-01-01. AddParameter(DateTime) drops anything earlier
         /// than this, so an unset DateTime.MinValue is never sent.
         /// </summary>
-        private readonly DateTime SqlMinDateTime = System.Convert.ToDateTime("1753-1-2");
+        private readonly DateTime SqlMinDateTime = Convert.ToDateTime("1753-1-2");
 
 
         public DataAccess()
@@ -199,15 +199,15 @@ namespace Access
                 openConnection();
                 myCommand.CommandType = CommandType.StoredProcedure;
                 myCommand.CommandText = ProcedureName;
-                SqlParameter prameter = new SqlParameter();
+                SqlParameter parameter = new SqlParameter();
                 // The name is used exactly as given, with no "@" prefixing. retValue is sent in
                 // and then replaced by the result.
-                prameter.ParameterName = fieldname;
-                prameter.Value = retValue;
+                parameter.ParameterName = fieldname;
+                parameter.Value = retValue;
                 // Bounds the returned text, so longer output is cut to size characters.
-                prameter.Size = size;
-                prameter.Direction = ParameterDirection.InputOutput;
-                myCommand.Parameters.Add(prameter);
+                parameter.Size = size;
+                parameter.Direction = ParameterDirection.InputOutput;
+                myCommand.Parameters.Add(parameter);
                 myCommand.ExecuteNonQuery();
                 // A NULL result becomes an empty string.
                 retValue = myCommand.Parameters[fieldname].Value.ToString();
@@ -391,12 +391,12 @@ namespace Access
         }
 
 
-        public void ExecuteProcedure(string ProedureName, ref object[] OutPutValue)
+        public void ExecuteProcedure(string ProcedureName, ref object[] OutPutValue)
         {
             try
             {
                 openConnection();
-                myCommand.CommandText = ProedureName;
+                myCommand.CommandText = ProcedureName;
                 myCommand.CommandType = CommandType.StoredProcedure;
                 myCommand.ExecuteNonQuery();
                 int i = 0;
