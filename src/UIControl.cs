@@ -68,16 +68,14 @@ namespace Access
    try
    {
     // A negative handle means no data row is focused, as with a group row or an empty grid.
-    int nSeleteIndex=grd.FocusedRowHandle;
-    if (nSeleteIndex < 0)
+    int rowHandle=grd.FocusedRowHandle;
+    if (rowHandle < 0)
     {
      return "";
     }
 
     // A null cell or a missing column throws in here, and the catch turns that into "".
-    string value = grd.GetRowCellValue(nSeleteIndex, Key).ToString();
-
-    return value;
+    return grd.GetRowCellValue(rowHandle, Key).ToString();
 
    }
    catch(Exception)
@@ -97,12 +95,11 @@ namespace Access
   public void BindLue(LookUpEdit lue,string strSQL,string DisplayMember,string ValueMember,bool AddBlankRow)
   {
    DataAccess DA=new DataAccess();
-   DataTable tbl=new DataTable();
    DataSet dst=new DataSet();
 
    DA.ExecuteSQL(strSQL,ref dst);
 
-   tbl=dst.Tables[0];
+   DataTable tbl=dst.Tables[0];
    //设置lue.DataSource为空，以覆盖之前的绑定
    lue.Properties.DataSource=null;
    // The blank row is inserted at index 0 and then accepted, so the table never has pending
@@ -127,11 +124,10 @@ namespace Access
   public void BindListBox(ListBoxControl lsb,string strSQL,string DisplayMember,string ValueMember)
   {
    DataAccess DA=new DataAccess();
-   DataTable tbl=new DataTable();
    DataSet dst=new DataSet();
    //取得数据
    DA.ExecuteSQL(strSQL,ref dst);
-   tbl=dst.Tables[0];
+   DataTable tbl=dst.Tables[0];
    lsb.Items.Clear();
    lsb.DataSource=null;
    //检查是否有记录
@@ -148,11 +144,10 @@ namespace Access
   public void BindCheckedListBoxControl(CheckedListBoxControl clb,string strSQL,string DisplayMember,string ValueMember)
   {
    DataAccess DA=new DataAccess();
-   DataTable tbl=new DataTable();
    DataSet dst=new DataSet();
    //取得数据
    DA.ExecuteSQL(strSQL,ref dst);
-   tbl=dst.Tables[0];
+   DataTable tbl=dst.Tables[0];
    // DataSource is cleared before the new table is bound, so an empty result leaves the list
    // empty.
    clb.Items.Clear();
@@ -254,7 +249,7 @@ namespace Access
       else if (operateDirection==OperateDirection.ControlToRecord)
       {
        BaseEdit be=c as BaseEdit;   
-       field=(c as BaseEdit).EditValue;
+       field=be.EditValue;
        //检查控件为只读、可不可见、不可用状态时是否绑定数据
        if ((!be.Properties.ReadOnly || bindReadOnly) && ((be.Visible || bindInVisible) && (be.Enabled || bindDisable)))
        {
@@ -337,7 +332,7 @@ namespace Access
        else if (operateDirection==OperateDirection.ControlToRecord)
        {
         BaseEdit be=c as BaseEdit;   
-        field=(c as BaseEdit).EditValue;
+        field=be.EditValue;
         //检查控件为只读、可不可见、不可用状态时是否绑定数据  
         if ((!be.Properties.ReadOnly || bindReadOnly) && ((be.Visible || bindInVisible) && (be.Enabled || bindDisable)))
         {
@@ -791,7 +786,7 @@ namespace Access
   /// </summary>
   public void SetControlValueEmpty(Control parentControl)
   {
-   ArrayList controls=ControlsToArryList(parentControl);
+   ArrayList controls=ControlsToArrayList(parentControl);
    if (controls==null)
    {
     controls=editControlList;
@@ -809,7 +804,7 @@ namespace Access
    }
   }
 
-  private ArrayList ControlsToArryList(Control parentControl)
+  private ArrayList ControlsToArrayList(Control parentControl)
   {
    if (parentControl==null)
    {
