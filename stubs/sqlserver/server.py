@@ -227,7 +227,7 @@ def read_param(r):
     else:
         raise SqlError(8016, "Parameter %s has a type (0x%02X) this server does not read." % (name, code))
     kinds = {0x26: ("int", size), 0x68: ("bit",), 0x6D: ("float", size), 0x6F: ("datetime",), 0x24: ("guid",)}
-    return name, status, value, kinds.get(code, ("nvarchar",))
+    return name, status, value, kinds[code]
 
 
 def statements(sql):
